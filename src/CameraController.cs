@@ -1,0 +1,71 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Follows the target at a fixed offset, spins the skybox and hides walls that block the view of
+/// the target.
+/// </summary>
+public class CameraController : MonoBehaviour {
+    public Vector3 offset;
+    public GameObject follow;
+    public Material postProcessShader;
+    public float rotationSpeed;
+
+    private HideableWall[] allWalls;
+    
+    private void Start()
+    {
+        // Walls are gathered once, so walls created later are never hidden.
+        allWalls = FindObjectsOfType<HideableWall>();
+    }
+
+    private void Update()
+    {
+        // This writes to the shared skybox material itself, so the rotation carries across
+        // everything that uses it.
+        RenderSettings.skybox.SetFloat("_Rotation", Time.time * rotationSpeed);
+        
+        transform.position = follow.transform.position + offset;
+        transform.LookAt(follow.transform);
+        
+        Vector3 start = transform.position;
+        Vector3 direction = (follow.transform.position - transform.position).normalized;
+        // The ray is cast from the camera to the target over exactly that distance, so only walls
+        // in between are caught.
+        RaycastHit[] hits = Physics.RaycastAll(start, direction,(transform.position - follow.transform.position).magnitude);
+        
+        List<HideableWall> currentHit = new List<HideableWall>();
+        
+        foreach (RaycastHit hit in hits)
+        {
+            if (hit.collider)
+            {
+                HideableWall wall = hit.collider.GetComponent<HideableWall>();
+
+                if (wall)
+                {
+                    currentHit.Add(wall);
+                }
+            }
+        }
+
+        int hidden = 0;
+        // Every wall not hit this frame is shown again.
+        foreach (HideableWall w in allWalls)
+        {
+            w.hidden = currentHit.Contains(w);
+            if (currentHit.Contains(w))
+                hidden++;
+        }
+
+    }
+
+    /// <summary>
+    /// Runs the whole camera image through the post-process material.
+    /// </summary>
+    private void OnRenderImage(RenderTexture source, RenderTexture destination)
+    {
+        Graphics.Blit(source, destination, postProcessShader);
+    }
+}
