@@ -12,12 +12,12 @@ public class CameraController : MonoBehaviour {
     public Material postProcessShader;
     public float rotationSpeed;
 
-    private HideableWall[] allWalls;
+    private SizeableWall[] allWalls;
     
     private void Start()
     {
         // Walls are gathered once, so walls created later are never hidden.
-        allWalls = FindObjectsOfType<HideableWall>();
+        allWalls = FindObjectsOfType<SizeableWall>();
     }
 
     private void Update()
@@ -35,13 +35,14 @@ public class CameraController : MonoBehaviour {
         // in between are caught.
         RaycastHit[] hits = Physics.RaycastAll(start, direction,(transform.position - follow.transform.position).magnitude);
         
-        List<HideableWall> currentHit = new List<HideableWall>();
+        List<SizeableWall> currentHit = new List<SizeableWall>();
         
         foreach (RaycastHit hit in hits)
         {
             if (hit.collider)
             {
-                HideableWall wall = hit.collider.GetComponent<HideableWall>();
+                // The wall's colliders sit on its children, so the wall is the collider's parent.
+                SizeableWall wall = hit.collider.GetComponentInParent<SizeableWall>();
 
                 if (wall)
                 {
@@ -52,7 +53,7 @@ public class CameraController : MonoBehaviour {
 
         int hidden = 0;
         // Every wall not hit this frame is shown again.
-        foreach (HideableWall w in allWalls)
+        foreach (SizeableWall w in allWalls)
         {
             w.hidden = currentHit.Contains(w);
             if (currentHit.Contains(w))

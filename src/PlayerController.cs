@@ -148,13 +148,13 @@ public class PlayerController : MonoBehaviour
         {
             if (previousVelocity.x < 0)
             {
-                // The sprite art faces right, so moving left shows it unflipped.
-                sr.flipX = false;
+                // The sprite art faces right, so moving left shows it flipped.
+                sr.flipX = true;
             }
 
             if (previousVelocity.x > 0)
             {
-                sr.flipX = true;
+                sr.flipX = false;
             }
         }
 

@@ -96,6 +96,8 @@ public class SizeableWall : SizeableFloor
 
         meshRenderer.transform.localPosition = new(0, floorSize.y / 2, 0);
         meshRenderer.transform.localScale = new(floorSize.x, floorSize.y, 1);
+        // The camera hides a wall that stands between it and its target.
+        meshRenderer.enabled = !hidden;
 
         List<Material> mats = new();
         // In play mode per-instance materials avoid changing the shared asset; in the editor
