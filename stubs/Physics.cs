@@ -117,12 +117,13 @@ namespace UnityEngine
                 body.transform.position += body.velocity * deltaTime;
             Collider[] colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).OrderBy(c => c.id).ToArray();
             var bounds = colliders.Select(c => c.Bounds()).ToArray();
+            bool[] hasBody = colliders.Select(c => c.GetComponent<Rigidbody>() != null).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && (a.GetComponent<Rigidbody>() != null || b.GetComponent<Rigidbody>() != null)
+                    if ((a.isTrigger || b.isTrigger) && (hasBody[i] || hasBody[j])
                         && bounds[i].min.x < bounds[j].max.x && bounds[j].min.x < bounds[i].max.x
                         && bounds[i].min.y < bounds[j].max.y && bounds[j].min.y < bounds[i].max.y
                         && bounds[i].min.z < bounds[j].max.z && bounds[j].min.z < bounds[i].max.z)
