@@ -158,12 +158,12 @@ public class InventoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the selected item's description dialog along with that item's executors. An empty
-    /// selected slot does nothing.
+    /// Plays the selected item's description dialog along with that item's executors, only while the
+    /// panel is open. An empty selected slot does nothing.
     /// </summary>
     public void OnInteract(InputAction.CallbackContext action)
     {
-        if (action.started && selectedItem<GameState.GetInventory().Count)
+        if (inventoryOpen && action.started && selectedItem<GameState.GetInventory().Count)
         {
             string key = GameState.GetInventory()[selectedItem];
             lafController.PlayDialog(itemPool.FindItem(key).descriptionDialog, itemPool.FindItem(key).executors);

@@ -182,7 +182,8 @@ public class PlayerController : MonoBehaviour
             {
                 if (action.started && interactables.Count>0)
                 {
-                    interactables[cursor].Interact();
+                    // The list can shrink in the frame of the press, before Update clamps the cursor.
+                    interactables[Mathf.Min(cursor, interactables.Count - 1)].Interact();
                     // Pops the icon to 0.3 scale, and Update eases it back to 0.2.
                     interactIcon.transform.localScale = Vector3.one * 3.0f / 10f;
                     animator.SetTrigger("Attack");

@@ -53,8 +53,8 @@ public class RoomGenerator : MonoBehaviour
         List<SizeableFloor> previousRooms = new();
         previousRooms.Add(startFloor);
 
-        // The queue is consumed at index 0, but a room leaves it only when it gains a child, so a
-        // room that gains none is retried on the next pass.
+        // The queue is consumed at index 0, but a room leaves it only when it gains a child or has
+        // no side left to grow from, so a room that gains none is otherwise retried on the next pass.
         while (nextRooms.Count > 0)
         {
             SizeableFloor floor = nextRooms[0];
@@ -68,12 +68,16 @@ public class RoomGenerator : MonoBehaviour
             Rect rectangle = floor.GetRect();
 
             bool stop = false;
+            // Sides whose coin came up this pass; when all four did and no child was placed, every
+            // side is doored or blocked, so the room leaves the queue instead of being retried forever.
+            int tried = 0;
 
             // Directions: 0 up (+z), 1 down, 2 left (-x), 3 right.
             for (int d = 0; d < 4; d++)
             {
                 if (Random.value < .5f)
                 {
+                    tried++;
                     // Random.Range with ints excludes the upper bound, so each side is 4 or 5.
                     Rect newOne = new(0, 0, Random.Range(4, 6), Random.Range(4, 6));
 
@@ -126,10 +130,9 @@ public class RoomGenerator : MonoBehaviour
                         SizeableFloor floor2 = Instantiate(floorPrefab).GetComponent<SizeableFloor>();
                         floor2.SetFromRect(newOne);
 
-                        // Dequeues the parent as soon as it gains a child; a parent that spawns
-                        // more than one child in the same pass therefore also dequeues later queue
-                        // entries.
-                        nextRooms.RemoveAt(0);
+                        // Dequeues the parent as soon as it gains its first child; later children
+                        // leave the queue as it is.
+                        nextRooms.Remove(floor);
                         nextRooms.Add(floor2);
                         previousRooms.Add(floor2);
 
@@ -280,16 +283,23 @@ public class RoomGenerator : MonoBehaviour
                 }
             }
 
+            if (tried == 4)
+                nextRooms.Remove(floor);
+
             if (stop)
             {
                 break;
             }
         }
 
-        // Drops the room created at the MAX_ROOMS overrun, which has no bridge or walls.
-        rooms.Remove(previousRooms[previousRooms.Count - 1]);
-        Destroy(previousRooms[previousRooms.Count - 1].gameObject);
-        previousRooms.RemoveAt(previousRooms.Count - 1);
+        // Drops the room created at the MAX_ROOMS overrun, which has no bridge or walls; a queue that
+        // ran out first left no such room.
+        if (previousRooms.Count > MAX_ROOMS)
+        {
+            rooms.Remove(previousRooms[previousRooms.Count - 1]);
+            Destroy(previousRooms[previousRooms.Count - 1].gameObject);
+            previousRooms.RemoveAt(previousRooms.Count - 1);
+        }
 
         // Closes every side with no door using a solid, door-less wall.
         foreach (SizeableFloor floor in rooms.Keys)

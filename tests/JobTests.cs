@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 using static Play;
@@ -36,11 +38,12 @@ public class JobTests
     }
 
     [Fact]
-    public void RoomsNeverOverlapAndEachBridgeJoinsTwoDoorWallsAndOtherSidesAreSolid()
+    public async Task RoomsNeverOverlapAndEachBridgeJoinsTwoDoorWallsAndOtherSidesAreSolid()
     {
-        for (int seed = 0; seed < 10; seed++)
+        foreach (int seed in Enumerable.Range(0, 10).Append(20497))
         {
-            Level(seed);
+            // Seed 20497 leaves a queued room with every side doored or blocked; generation must still end.
+            await Task.Run(() => Level(seed)).WaitAsync(System.TimeSpan.FromSeconds(10));
             SizeableFloor[] floors = Object.FindObjectsOfType<SizeableFloor>().Where(f => !(f is SizeableWall)).ToArray();
             Rect[] rooms = floors.Where(f => f.name != "Bridge").Select(f => f.GetRect()).ToArray();
             Rect[] bridges = floors.Where(f => f.name == "Bridge").Select(f => f.GetRect()).ToArray();
@@ -224,6 +227,8 @@ public class JobTests
         ItemPool pool = inventory.itemPool;
         Do(Op.AddInventory, "knife").Execute();
         Do(Op.AddInventory, "key").Execute();
+        inventory.OnInteract(new InputAction.CallbackContext(InputActionPhase.Started, new Vector2()));
+        Assert.False(Scenes.dialogs.IsDialogPlaying());
         Type("inventory");
         Assert.Equal(new[] { pool.FindItem("knife").iconSprite, pool.FindItem("key").iconSprite, inventory.blank },
             inventory.slots.Take(3).Select(s => s.sprite));
