@@ -42,7 +42,7 @@ public class AnimalBehaviour : MonoBehaviour
             Vector3 previousBodyVelocity = body.velocity;
             
             // Velocity eases toward the target, which is zero when the animal stands still.
-            previousBodyVelocity += ((direction*idleSpeed*(float)prob) - previousBodyVelocity)/5f * Time.deltaTime * 60f;
+            previousBodyVelocity += ((direction*idleSpeed*prob) - previousBodyVelocity)/5f * Time.deltaTime * 60f;
 
             body.velocity = previousBodyVelocity;
             

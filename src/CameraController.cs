@@ -51,13 +51,10 @@ public class CameraController : MonoBehaviour {
             }
         }
 
-        int hidden = 0;
         // Every wall not hit this frame is shown again.
         foreach (SizeableWall w in allWalls)
         {
             w.hidden = currentHit.Contains(w);
-            if (currentHit.Contains(w))
-                hidden++;
         }
 
     }
