@@ -68,8 +68,8 @@ public class InventoryManager : MonoBehaviour
         // the detail view shows the blank sprite.
         if (selectedItem < GameState.GetInventory().Count)
         {
-            string key2 = GameState.GetInventory()[selectedItem];
-            detailItem.sprite = itemPool.FindItem(key2).detailedSprite;
+            string selectedKey = GameState.GetInventory()[selectedItem];
+            detailItem.sprite = itemPool.FindItem(selectedKey).detailedSprite;
         }
         else
         {

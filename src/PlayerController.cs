@@ -115,11 +115,11 @@ public class PlayerController : MonoBehaviour
         }
 
         //INTERACT KEYBOARD ICON
-        Color previousColor2 = interactIcon.color;
+        Color previousIconColor = interactIcon.color;
         // The icon shows fully when something is in range, at half alpha during dialog, and is
         // hidden otherwise.
-        previousColor2.a += ((interactables.Count>0?(lafController.IsDialogPlaying()?0.5f:1f):0f) - previousColor2.a) / 5f * Time.deltaTime * 60f;
-        interactIcon.color = previousColor2;
+        previousIconColor.a += ((interactables.Count>0?(lafController.IsDialogPlaying()?0.5f:1f):0f) - previousIconColor.a) / 5f * Time.deltaTime * 60f;
+        interactIcon.color = previousIconColor;
 
         Vector3 previousLocalPosition = interactIcon.transform.localPosition;
         previousLocalPosition += (new Vector3(0f, (interactables.Count>0?0.5f:0.25f), 0f) - previousLocalPosition) / 5f * Time.deltaTime * 60f;
